@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using System.Linq;
-using UnityEngine.U2D;
 
 /// <summary>
 /// Turns the flat PolygonCollider2D outline into a closed 3D mesh collider, then removes this

@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Purchasing;
 using GooglePlayGames;
 using GooglePlayGames.BasicApi;
-using UnityEngine.Networking;
 
 public class MainMenu : MonoBehaviour, IStoreListener
 {
