@@ -39,6 +39,16 @@ public class Game : IDisposable
         return shown;
     }
 
+    protected static RocksXML Progress => Get<XML>().rocksxml;
+
+    /// <summary>The progress as the file holds it.</summary>
+    protected static RocksXML Saved()
+    {
+        XML xml = new GameObject().AddComponent<XML>();
+        xml.Load();
+        return xml.rocksxml;
+    }
+
     protected static T Get<T>(int index = 0) where T : Component => (T)Engine.Active(typeof(T)).ElementAt(index);
 
     public void Dispose()

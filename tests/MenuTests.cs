@@ -9,16 +9,8 @@ using Xunit;
 public class MenuTests : Game
 {
     static MainMenu Menu => Get<MainMenu>();
-    static RocksXML Progress => Get<XML>().rocksxml;
     static IStoreController Store =>
         (IStoreController)typeof(MainMenu).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-    static RocksXML Saved()
-    {
-        XML xml = new GameObject().AddComponent<XML>();
-        xml.Load();
-        return xml.rocksxml;
-    }
 
     int Ads(string placement) => console.ToString().Split('\n').Count(l => l == "Ad shown: " + placement);
 
