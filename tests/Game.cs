@@ -39,6 +39,9 @@ public class Game : IDisposable
         return shown;
     }
 
+    /// <summary>How many ads the ads stand-in has shown for the placement.</summary>
+    protected int Ads(string placement) => console.ToString().Split('\n').Count(l => l == "Ad shown: " + placement);
+
     protected static RocksXML Progress => Get<XML>().rocksxml;
 
     /// <summary>The progress as the file holds it.</summary>

@@ -328,7 +328,7 @@ public class LevelTests : Game
             Enter();
             Do("UI.OpenEnd Lose", "UI.CloseEnd", "wait 7");
         }
-        Assert.InRange(console.ToString().Split('\n').Count(l => l == "Ad shown: video"), 2, 10);
+        Assert.InRange(Ads("video"), 2, 10);
     }
 
     [Fact]

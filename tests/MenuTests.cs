@@ -12,8 +12,6 @@ public class MenuTests : Game
     static IStoreController Store =>
         (IStoreController)typeof(MainMenu).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 
-    int Ads(string placement) => console.ToString().Split('\n').Count(l => l == "Ad shown: " + placement);
-
     [Fact]
     public void TheMenuOpensInTheSystemLanguageSignedInWithTheStoreReady()
     {
