@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -86,6 +87,7 @@ public static class Host
         object current = f != null ? f.GetValue(c) : p.GetValue(c);
         if (current is Slider slider) slider.value = Number(value);
         else if (current is Dropdown dropdown) dropdown.value = int.Parse(value);
+        else if (current is List<ParticleCollisionEvent> hits) hits.Add(new ParticleCollisionEvent { intersection = (Vector3)Convert(value, typeof(Vector3)) });
         else if (f != null) f.SetValue(c, Convert(value, f.FieldType));
         else p.SetValue(c, Convert(value, p.PropertyType));
     }

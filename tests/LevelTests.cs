@@ -348,14 +348,12 @@ public class LevelTests : Game
         Menu();
         Enter();
         ParticlesCollision stones = Get<ParticlesCollision>();
-        stones.baseParticle.collisions.Add(new ParticleCollisionEvent { intersection = new Vector3(1, 2, 3) });
-        stones.baseParticle.collisions.Add(new ParticleCollisionEvent { intersection = new Vector3(4, 5, 6) });
-        Do("ParticlesCollision.OnParticleCollision Rock1_mesh");
+        Do("ParticleSystem#0.collisions = 1 2 3", "ParticleSystem#0.collisions = 4 5 6", "ParticlesCollision.OnParticleCollision Rock1_mesh");
         Assert.InRange(stones.collisionParticle.emitted, 4, 8);
         Assert.Equal(new[] { 1f, 4f }, stones.collisionParticle.emits.Select(e => e.position.x).Distinct());
 
         int sparks = stones.collisionParticle.emitted;
-        stones.baseParticle.collisions.Add(new ParticleCollisionEvent());
+        Do("ParticleSystem#0.collisions = 0 0 0");
         stones.baseParticle = null;
         Do("ParticlesCollision.OnParticleCollision Rock1_mesh");
         Assert.Equal(sparks, stones.collisionParticle.emitted);
