@@ -39,6 +39,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 	public AudioClip getcoinSound, havecoinSound;
 	bool haveCoins;
 	float coinSeconds;
+	Coroutine adsWait;
 
 	[Header("Award")]
 	public GameObject awardButton, awardAsk;
@@ -165,7 +166,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 			if(ads.HaveReward()){
 				awardButton.SetActive(true);
 			}else{
-				StartCoroutine(AdsWait());
+				adsWait = StartCoroutine(AdsWait());
 			}
 		}
 
@@ -423,7 +424,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 			item.mm = this;
 		}
 
-		peopleLeft.SetActive(false);
+		peopleRight.SetActive(true);
 
 		peoplePanel.SetActive(true);
 	}
@@ -449,7 +450,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 			item.mm = this;
 		}
 
-		rocksLeft.SetActive(false);
+		rocksRight.SetActive(true);
 
 		peoplePanel.SetActive(false);
 		rocksPanel.SetActive(true);
@@ -539,7 +540,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 	}
 
 	IEnumerator Loading(){
-		StopCoroutine(AdsWait());
+		if(adsWait != null) StopCoroutine(adsWait);
 		
 		AsyncOperation asyncLevelLoad = SceneManager.LoadSceneAsync("Rock" + (loader.rockID + 1));
 		asyncLevelLoad.allowSceneActivation = false;

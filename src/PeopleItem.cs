@@ -124,6 +124,7 @@ public class PeopleItem : MonoBehaviour {
                 healTimer.gameObject.SetActive(false);
                 mm.xml.rocksxml.people[peopleID].health = mm.xml.rocksxml.people[peopleID].maxhealth;
                 healthBar.fillAmount = mm.xml.rocksxml.people[peopleID].health / mm.xml.rocksxml.people[peopleID].maxhealth;
+                selectButton.SetActive(mm.xml.rocksxml.people[peopleID].unlocked);
                 mm.xml.Save();
             }
         }

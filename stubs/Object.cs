@@ -196,7 +196,7 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(IEnumerator routine) => Engine.routines.RemoveAll(c => c.routine == routine);
+        public void StopCoroutine(Coroutine routine) => Engine.routines.Remove(routine);
     }
 
     public class Transform : Component, IEnumerable

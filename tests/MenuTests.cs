@@ -139,7 +139,7 @@ public class MenuTests : Game
     {
         Start();
         Progress.people[0].health = 0;
-        Progress.people[0].hitTime = DateTime.Now.ToString();
+        Progress.people[0].hitTime = DateTime.Now.AddSeconds(-1498).ToString();
         Progress.people[1].unlocked = true;
         Progress.people[1].health = 10;
         Progress.people[1].hitTime = DateTime.Now.AddDays(-1).ToString();
@@ -151,6 +151,10 @@ public class MenuTests : Game
         Assert.True(Get<PeopleItem>(1).selectButton.activeSelf);
         Assert.Equal(1, Get<PeopleItem>(1).healthBar.fillAmount);
         Assert.Equal(150, Saved().people[1].health);
+
+        Do("wait 3");
+        Assert.True(Get<PeopleItem>(0).selectButton.activeSelf);
+        Assert.Equal(150, Saved().people[0].health);
     }
 
     [Fact]
@@ -189,6 +193,9 @@ public class MenuTests : Game
         Assert.True(Menu.peopleLeft.activeSelf && Menu.peopleRight.activeSelf);
         Do("MainMenu.SwipePeopleRight");
         Assert.False(Menu.peopleRight.activeSelf);
+        Do("MainMenu.ClosePeople", "MainMenu.OpenPeople");
+        Assert.True(Menu.peopleRight.activeSelf);
+        for (int i = 0; i < 9; i++) Do("MainMenu.SwipePeopleRight");
         for (int i = 0; i < 9; i++) Do("MainMenu.SwipePeopleLeft");
         Assert.False(Menu.peopleLeft.activeSelf);
         Assert.True(Menu.peopleRight.activeSelf);
@@ -196,6 +203,9 @@ public class MenuTests : Game
         Do("MainMenu.OpenRocks");
         for (int i = 0; i < 6; i++) Do("MainMenu.SwipeRocksRight");
         Assert.False(Menu.rocksRight.activeSelf);
+        Do("MainMenu.CloseRocks", "MainMenu.OpenRocks");
+        Assert.True(Menu.rocksRight.activeSelf);
+        for (int i = 0; i < 6; i++) Do("MainMenu.SwipeRocksRight");
         Do("MainMenu.SwipeRocksLeft");
         Assert.True(Menu.rocksLeft.activeSelf && Menu.rocksRight.activeSelf);
     }
