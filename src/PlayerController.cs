@@ -407,15 +407,15 @@ public class PlayerController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Despite the names, this gives minutes:seconds.hundredths. For example, 75.5 s becomes 7550
+    /// Gives minutes:seconds.hundredths. For example, 75.5 s becomes 7550 hundredths
     /// and shows "01:15.50".
     /// </summary>
     public string FormatSeconds(float elapsed) {
-        Int32 intTenSeconds =   (Int32)(elapsed * 100);
-        int hours       =   intTenSeconds / 6000;
-        int minutes     =  (intTenSeconds % 6000) / 100;
-        int seconds     =   intTenSeconds % 100;
-        return String.Format("{0:00}:{1:00}.{2:00}", hours, minutes, seconds);           
+        Int32 intHundredths =   (Int32)(elapsed * 100);
+        int minutes         =   intHundredths / 6000;
+        int seconds         =  (intHundredths % 6000) / 100;
+        int hundredths      =   intHundredths % 100;
+        return String.Format("{0:00}:{1:00}.{2:00}", minutes, seconds, hundredths);           
     }
 
     /// <summary>
