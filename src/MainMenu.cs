@@ -147,7 +147,7 @@ public class MainMenu : MonoBehaviour, IStoreListener
 
 			PlayerPrefs.SetFloat("NatureVol",1f);
 			PlayerPrefs.SetFloat("SFXVol",1f);
-			PlayerPrefs.Save();;
+			PlayerPrefs.Save();
 		}
 
 		if(!xml.isLoaded) xml.Load();

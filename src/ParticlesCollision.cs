@@ -42,8 +42,7 @@ public class ParticlesCollision : MonoBehaviour
             // Loop to the returned count, not the list size.
             for (var i = 0; i < numCollisionEvents; i++)
             {
-                var bl = collisionEvents[i];
-                var pos = bl.intersection;
+                var pos = collisionEvents[i].intersection;
                 EmitHit(collisionParticle, ref pos);
             }
         }

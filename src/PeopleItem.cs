@@ -84,7 +84,7 @@ public class PeopleItem : MonoBehaviour {
                 // One coin per 40 s still to wait, held between 1 and 5000. With 200 s left the
                 // cost is 5; with 10 s left it is still 1.
                 healCoins = Mathf.Clamp(Mathf.RoundToInt(healSeconds / 40), 1, 5000);
-                healCost.text = (healCoins).ToString();
+                healCost.text = healCoins.ToString();
                 healButton.SetActive(true);
                 healTimer.gameObject.SetActive(true);
             } else {
